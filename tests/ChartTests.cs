@@ -87,7 +87,7 @@ public class ChartTests
 	[Fact]
 	public void SubmitReturnsThisInstanceValueAtOnce( )
 	{
-		Database( (Start, "N", "1", "A", "B2C") );
+		Database( );
 		new aprc_retornar_graf02( ).executeSubmit( out string html );
 		Assert.Null( html );
 	}
