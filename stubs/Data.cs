@@ -72,13 +72,11 @@ namespace GeneXus.Metadata
 
 	public class CursorDef
 	{
-		public readonly string Name;
 		public readonly string Stmt;
 		public readonly Object[] Parms;
 
 		public CursorDef( string name, string stmt, bool current, GxErrorMask errorMask, bool hold, IDataStoreHelper parent, Object[] parms, int blockSize, GxCacheFrequency cacheFrequency, bool cacheable, bool updates )
 		{
-			Name = name;
 			Stmt = stmt;
 			Parms = parms;
 		}
