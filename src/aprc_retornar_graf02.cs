@@ -205,7 +205,6 @@ namespace GeneXus.Programs {
 				}
 			);
 			Gx_date = DateTimeUtil.Today( context);
-			Gx_date = DateTimeUtil.Today( context);
 			context.Gx_err = 0;
 		}
 
