@@ -193,7 +193,6 @@ namespace GeneXus.Programs {
 			AV18data = "";
 			AV8FechaInicioM = DateTime.MinValue;
 			AV12FechaFinM = DateTime.MinValue;
-			scmdbuf = "";
 			// One-element buffer that the cursor's getResults fills with the COUNT value.
 			P005K2_AV11total = new long[1] ;
 			AV13CMES = "";
@@ -212,7 +211,6 @@ namespace GeneXus.Programs {
 		private int AV25GXV1 ;
 		private long AV11total ;
 		private long cV11total ;
-		private String scmdbuf ;
 		private DateTime AV9FechaDesde ;
 		private DateTime AV21FechaLimite ;
 		private DateTime Gx_date ;
