@@ -101,7 +101,7 @@ namespace GeneXus.Programs {
 			AV25GXV1 = 1;
 			while ( AV25GXV1 <= AV20Col_ProyTipoAreaGraf.Count )
 			{
-				AV16ProyTipoAreaGraf = ((string)AV20Col_ProyTipoAreaGraf.Item(AV25GXV1));
+				AV16ProyTipoAreaGraf = AV20Col_ProyTipoAreaGraf.Item(AV25GXV1);
 				// Separates series objects with commas, but not before the first one.
 				if ( StringUtil.StrCmp(AV19series, "") != 0 )
 				{
@@ -124,7 +124,7 @@ namespace GeneXus.Programs {
 					pr_default.close(0);
 					// The counter is reset to zero just above, so each point holds only this
 					// month's count.
-					AV11total = (long)(AV11total+cV11total);
+					AV11total = AV11total+cV11total;
 					AV18data = AV18data + StringUtil.Trim( StringUtil.Str( (decimal)(AV11total), 10, 0));
 					// Month labels are built only while the first area is processed, so there is
 					// one label per month. The data arrays of the other areas line up with them
@@ -151,7 +151,7 @@ namespace GeneXus.Programs {
 				// Builds one JavaScript series literal. The area description is put between single
 				// quotes just as it is.
 				AV19series = AV19series + "{name: '" + AV17name + "'" + ",data: [" + AV18data + "]}";
-				AV25GXV1 = (int)(AV25GXV1+1);
+				AV25GXV1 = AV25GXV1+1;
 			}
 			// If the list of areas were empty, no months would be labelled and no chart would be
 			// made, and the result would stay an empty string.
